@@ -1,10 +1,6 @@
 using System;
 using System.ComponentModel;
 using VelveNix.BusinessLogic.Interfaces;
-using VelveNix.BusinessLogic.DataLayer;
-using VelveNix.BusinessLogic.TextGeneration;
-using VelveNix.LanguageTranslator;
-using VelveNix.BusinessLogic.HandlingLayer;
 
 namespace VelveNix.BusinessLogic.Concepts
 {

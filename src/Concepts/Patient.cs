@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
 using VelveNix.BusinessLogic.Interfaces;
-using VelveNix.BusinessLogic.DataLayer;
-using VelveNix.BusinessLogic.HandlingLayer;
-using VelveNix.LanguageTranslator; 
 
 namespace VelveNix.BusinessLogic.Concepts
 {

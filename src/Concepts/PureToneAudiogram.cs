@@ -1,4 +1,3 @@
-using VelveNix.BusinessLogic.HandlingLayer;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,7 +1,6 @@
 using VelveNix.AT64_Components;
 using VelveNix.BusinessLogic;
 using VelveNix.BusinessLogic.Concepts;
-using VelveNix.Comunication;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -188,18 +187,18 @@ namespace VelveNix.UsbServices
             SM.AutoTestSettings.MaxRandomInterval = 1000;
             SM.AutoTestSettings.ToneLength = 1000;
             SM.AutoTestSettings.Responsetime = 1000;
-            // Indexes 0 to 10 are written, so the array must hold at least eleven entries.
-            SM.AutoTestSettings.Frequencies[0] = 1;
-            SM.AutoTestSettings.Frequencies[1] = 1;
-            SM.AutoTestSettings.Frequencies[2] = 1;
-            SM.AutoTestSettings.Frequencies[3] = 1;
-            SM.AutoTestSettings.Frequencies[4] = 1;
-            SM.AutoTestSettings.Frequencies[5] = 1;
-            SM.AutoTestSettings.Frequencies[6] = 1;
-            SM.AutoTestSettings.Frequencies[7] = 1;
-            SM.AutoTestSettings.Frequencies[8] = 1;
-            SM.AutoTestSettings.Frequencies[9] = 1;
-            SM.AutoTestSettings.Frequencies[10] = 1;
+            // Indexes 0 to 10 are switched on, so the list must hold at least eleven entries.
+            SM.AutoTestSettings.FrequencyChoice[0] = true;
+            SM.AutoTestSettings.FrequencyChoice[1] = true;
+            SM.AutoTestSettings.FrequencyChoice[2] = true;
+            SM.AutoTestSettings.FrequencyChoice[3] = true;
+            SM.AutoTestSettings.FrequencyChoice[4] = true;
+            SM.AutoTestSettings.FrequencyChoice[5] = true;
+            SM.AutoTestSettings.FrequencyChoice[6] = true;
+            SM.AutoTestSettings.FrequencyChoice[7] = true;
+            SM.AutoTestSettings.FrequencyChoice[8] = true;
+            SM.AutoTestSettings.FrequencyChoice[9] = true;
+            SM.AutoTestSettings.FrequencyChoice[10] = true;
 
             connectionColor = "#82bf33";
 
