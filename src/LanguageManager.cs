@@ -153,9 +153,28 @@ namespace VelveNix.BusinessLogic
             }
         }
 
+        /// <summary>
+        /// Writes the loaded language, "Err:" markers included, to the file GetLanguageFile names in
+        /// the working directory, in the layout LoadLanguage reads, so the gaps can be translated.
+        /// </summary>
         public bool WriteUpdatedLanguageFile()
         {
-            return false;
+            try
+            {
+                XElement root = new XElement("Language");
+                for (int i = 0; i < _loadedLanguage.Length; i++)
+                {
+                    if (_loadedLanguage[i] != null)
+                        root.Add(new XElement("li", new XAttribute("id", i), _loadedLanguage[i]));
+                }
+                new XDocument(root).Save(_languageFile);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Fejl: " + e.Message);
+                return false;
+            }
         }
 
         public string GetItem(int index)
