@@ -20,6 +20,16 @@ namespace VelveNix.BusinessLogic
             }
         }
 
+        /// <summary>
+        /// Base address of the web API that GetAutoTestSetting, GetCustomer and GetDevice call.
+        /// </summary>
+        public string ApiBaseAddress { get; set; } = "https://api.quadetor.example/api/";
+
+        /// <summary>
+        /// Host that CheckForInternetConnectionAsync pings.
+        /// </summary>
+        public string PingHost { get; set; } = "google.com";
+
         public async Task<bool> CheckForInternetConnectionAsync()
         {
             try
@@ -28,7 +38,7 @@ namespace VelveNix.BusinessLogic
                 {
                     // Send blocks, so it runs on a pool thread with a 1000 ms timeout. A timeout
                     // gives a non-success status rather than an exception.
-                    PingReply reply = await Task.Run(() => ping.Send("google.com", 1000));
+                    PingReply reply = await Task.Run(() => ping.Send(PingHost, 1000));
                     return reply.Status == IPStatus.Success;
                 }
             }
@@ -47,7 +57,7 @@ namespace VelveNix.BusinessLogic
             {
                 using (HttpClient client = new HttpClient())
                 {
-                    return await client.GetFromJsonAsync<AutoTestSettings>("https://api.quadetor.example/api/autotestsettings/device/" + serialnumber);
+                    return await client.GetFromJsonAsync<AutoTestSettings>(ApiBaseAddress + "autotestsettings/device/" + serialnumber);
                 }
             }
             catch (Exception ex)
@@ -65,13 +75,13 @@ namespace VelveNix.BusinessLogic
             HttpClient client = new HttpClient();
             // The serial number is appended without URL escaping, so it must contain only URL-safe
             // characters.
-            return client.GetFromJsonAsync<Customer>("https://api.quadetor.example/api/customer/serialnumber/" + serialNumber);
+            return client.GetFromJsonAsync<Customer>(ApiBaseAddress + "customer/serialnumber/" + serialNumber);
         }
 
         public Task<Device?> GetDevice(string serialNumber)
         {
             HttpClient client = new HttpClient();
-            return client.GetFromJsonAsync<Device>("https://api.quadetor.example/api/device/serialnumber/" + serialNumber);
+            return client.GetFromJsonAsync<Device>(ApiBaseAddress + "device/serialnumber/" + serialNumber);
         }
     }
 }
