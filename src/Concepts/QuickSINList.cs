@@ -21,7 +21,6 @@ namespace VelveNix.BusinessLogic.Concepts
         public QuickSINMaterialList QSMaterialList
         {
             get { return _qsMaterialList; }
-            set { _qsMaterialList = value; }
         }
 
         public bool Practice
@@ -33,7 +32,6 @@ namespace VelveNix.BusinessLogic.Concepts
         public QuickSINSentence[] QuickSINSentences
         {
             get { return _quickSINSentences; }
-            set { _quickSINSentences = value; }
         }
 
         /// <summary>

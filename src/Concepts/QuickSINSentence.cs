@@ -10,7 +10,6 @@ namespace VelveNix.BusinessLogic.Concepts
         public bool[] Keywords
         {
             get { return _keywords; }
-            set { _keywords = value; }
         }
     }
 }

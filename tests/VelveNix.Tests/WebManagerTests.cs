@@ -9,6 +9,8 @@ namespace VelveNix.Tests;
 public class WebManagerTests : IAsyncLifetime
 {
     private readonly WebManager _web = WebManager.GetInstance;
+    private readonly string _apiBaseAddress = WebManager.GetInstance.ApiBaseAddress;
+    private readonly string _pingHost = WebManager.GetInstance.PingHost;
     private WebApplication _api;
 
     public async Task InitializeAsync()
@@ -19,8 +21,8 @@ public class WebManagerTests : IAsyncLifetime
     public async Task DisposeAsync()
     {
         await _api.StopAsync();
-        _web.ApiBaseAddress = "https://api.quadetor.example/api/";
-        _web.PingHost = "google.com";
+        _web.ApiBaseAddress = _apiBaseAddress;
+        _web.PingHost = _pingHost;
     }
 
     [Fact]
