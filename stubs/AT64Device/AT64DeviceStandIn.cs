@@ -4,6 +4,7 @@
 // when a tone on channel 1 is at or above their threshold.
 using System.Text;
 using System.Threading.Channels;
+using VelveNix.BusinessLogic.Concepts;
 using VelveNix.UsbServices;
 using static VelveNix.AT64_Components.AT64_protocol_class;
 
@@ -11,8 +12,6 @@ namespace VelveNix.Stubs
 {
     public class AT64DeviceStandIn : IDisposable
     {
-        private static readonly int[] _frequencies = { 125, 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
-
         private readonly Channel<byte[]> _commands = Channel.CreateUnbounded<byte[]>(new UnboundedChannelOptions { SingleReader = true });
         // Bytes 5-63 of each string written with command 9, by string ID.
         private readonly Dictionary<byte, byte[]> _strings = new Dictionary<byte, byte[]>();
@@ -158,7 +157,7 @@ namespace VelveNix.Stubs
             if (toneOn && !_ch1ToneOn)
             {
                 int level = (short)(command[5] | command[6] << 8) / 10;
-                int index = Array.IndexOf(_frequencies, (int)(short)(command[44] | command[45] << 8));
+                int index = Array.IndexOf(AbstractAudiogram._freqs, (short)(command[44] | command[45] << 8));
                 int[] thresholds = null;
                 if (command[8] == (byte)OutputEnum.AirConductorLeft) thresholds = LeftThresholds;
                 if (command[8] == (byte)OutputEnum.AirConductorRight) thresholds = RightThresholds;

@@ -6,8 +6,6 @@ namespace VelveNix.Tests;
 [Collection("Singletons")]
 public class AutoTestTests
 {
-    private static readonly int[] Freqs = { 125, 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
-
     /// <summary>
     /// Plays the host as AutoTestClass's summary describes: it supplies the tone, attenuator and
     /// timer delegates, fires the timer on demand, and a listener presses and releases the button
@@ -41,7 +39,7 @@ public class AutoTestTests
             {
                 Tones++;
                 int[] t = _thresholds[_ear];
-                _press = t != null && _level >= t[Array.IndexOf(Freqs, _freq)];
+                _press = t != null && _level >= t[Array.IndexOf(AbstractAudiogram._freqs, (short)_freq)];
             };
             Test.SetAndStartTimeEvent = interval => _timerSet = true;
             Test.KillTimer = (o, e) => _timerSet = false;
