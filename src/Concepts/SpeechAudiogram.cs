@@ -228,7 +228,8 @@ namespace VelveNix.BusinessLogic.Concepts
                                 cAP.SetdBLevel = Convert.ToInt16(pnNode.InnerText);
                                 break;
                             case "MaskingLevel":
-                                cAP.Intensity2 = Convert.ToInt16(pnNode.InnerText);
+                                cAP.SetMaskingDBLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.MaskingEnabled = true;
                                 break;
                             case "ScorePercent":
                                 // ScorePercent is multiplied by 100 before it is stored in Score.
@@ -429,7 +430,8 @@ namespace VelveNix.BusinessLogic.Concepts
                                 cAP.Freq2 = Convert.ToInt16(pnNode.InnerText);
                                 break;
                             case "MaskingLevel":
-                                cAP.MaskingLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.SetMaskingDBLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.MaskingEnabled = true;
                                 break;
                             case "ModulationSize":
                                 cAP.ModSize = Convert.ToInt16(pnNode.InnerText);
@@ -538,7 +540,8 @@ namespace VelveNix.BusinessLogic.Concepts
                                 cAP.Freq2 = Convert.ToInt16(pnNode.InnerText);
                                 break;
                             case "MaskingLevel":
-                                cAP.MaskingLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.SetMaskingDBLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.MaskingEnabled = true;
                                 break;
                             case "StartTime":
                                 cAP.StartTimeSec = Convert.ToInt16(pnNode.InnerText);
@@ -815,7 +818,8 @@ namespace VelveNix.BusinessLogic.Concepts
                                 cAP.Freq2 = Convert.ToInt16(pnNode.InnerText);
                                 break;
                             case "MaskingLevel":
-                                cAP.MaskingLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.SetMaskingDBLevel = Convert.ToInt16(pnNode.InnerText);
+                                cAP.MaskingEnabled = true;
                                 break;
                             case "ModulationSize":
                                 cAP.ModSize = Convert.ToInt16(pnNode.InnerText);

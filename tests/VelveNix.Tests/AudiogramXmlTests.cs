@@ -34,6 +34,7 @@ public class AudiogramXmlTests
         tone.Curve[9].Status = AudioPointStatus.NoResponse;
         SpeechAudiogram speech = session.CreateSpeechAudiogram(SignalOutput.AirConductorRight, CurveType.WR1_UnAided, 1);
         speech.AddAudioPoint(new AudioPoint(speech, 45, false, 0, 80, 20) { Status = AudioPointStatus.Heard });
+        speech.AddAudioPoint(new AudioPoint(speech, 65, true, 25, 90, 20) { Status = AudioPointStatus.Heard });
         session.WeberAudiogram.WeberCurve[2].SetdBLevel(25);
         session.WeberAudiogram.WeberCurve[2].Side = 2;
 
@@ -57,8 +58,13 @@ public class AudiogramXmlTests
         Assert.Equal(TransCalStand.ISO389, toneBack.MeasCond.TransCalStand1);
         Assert.Equal(HiCondition.UnAided, toneBack.MeasCond.Condition1);
 
-        AudioPoint word = Assert.Single(speechBack.Curve);
+        Assert.Equal(2, speechBack.Curve.Count);
+        AudioPoint word = speechBack.Curve.Single(p => p.dBLevel == 45);
         Assert.Equal((45, 80, 20), (word.dBLevel, word.Score, word.Words));
+        Assert.False(word.MaskingEnabled);
+        AudioPoint masked = speechBack.Curve.Single(p => p.dBLevel == 65);
+        Assert.True(masked.MaskingEnabled);
+        Assert.Equal(25, masked.MaskingLevel);
         Assert.Equal(SignalOutput.AirConductorRight, speechBack.MeasCond.SignalOutput1);
 
         Assert.Equal(2, weberBack.WeberCurve[2].Side);

@@ -116,7 +116,10 @@ public class DeviceTests : IDisposable
     [Fact]
     public async Task DisconnectingClearsTheSessionAndAReconnectIsReadyAgain()
     {
+        _device.TransducerSerials = new[] { "TDH39-1111", "TDH39-1112", "B71-1113" };
+        _device.CalibrationOperator = "A. First";
         await Connect();
+        Assert.Equal("A. First", _at64.G200.C8.S3_LastCalibrationOperator.TrimEnd('\0'));
         SessionManager session = SessionManager.GetInstance;
         session.Customer = new Customer();
         session.Device = new Device();
@@ -139,9 +142,16 @@ public class DeviceTests : IDisposable
             LanguageManager.GetInstance.LoadCurrentLanguage("en");
         }
 
+        using AT64DeviceStandIn second = new AT64DeviceStandIn("VX-1002", _device.LeftThresholds, _device.RightThresholds);
+        second.TransducerSerials = new[] { "TDH39-2221", "TDH39-2222", "B71-2223" };
+        second.CalibrationOperator = "B. Second";
+        second.Attach();
         await Connect();
         Assert.True(_usb.DeviceFoundAndReadyToUse);
         Assert.NotNull(session.AutoTestSettings);
+        Assert.Equal("VX-1002", _usb.connectionStatus);
+        Assert.Equal("B. Second", _at64.G200.C8.S3_LastCalibrationOperator.TrimEnd('\0'));
+        Assert.Equal("TDH39-2221", _at64.G200.C8.S1_LeftTransducerSN.Value.TrimEnd('\0'));
     }
 
     [Fact]

@@ -32,11 +32,11 @@ public class LanguageTests
         {
             foreach (string code in codes)
             {
+                Assert.True(_languages.FriendlyNames.ContainsKey(code), code);
                 _languages.LoadCurrentLanguage(code);
                 foreach (int id in new[] { 38, 42, 1661 })
                     Assert.DoesNotContain("Err", _languages.GetItem(id));
             }
-            Assert.NotNull(_languages.LoadLanguage("FriendlyNames.xml"));
         }
         finally
         {

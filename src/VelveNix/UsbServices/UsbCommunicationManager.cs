@@ -335,6 +335,7 @@ namespace VelveNix.UsbServices
         private void ReturnState_SetDeviceId(object sender, EventArgs e)
         {
             AT64_D1.G200.C0.DeviceID.OnChanged -= ReturnState_SetDeviceId;
+            ReadStringIndex = 1;
             InitUSB_Statemachine(15);
         }
 
