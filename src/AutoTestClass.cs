@@ -696,6 +696,9 @@ namespace VelveNix.BusinessLogic
                     // back to store the level actually tested.
                     q.SetdBLevel = dBlevel - TestConstants.StepUp;
                     q.Status = AudioPointStatus.NoResponse;
+                    // The next point counts only its own responses.
+                    if (Settings.NeededCorrectAnswer > 1)
+                        ClearMemoTable();
                     GoState(ATState.EndTest);
                     break;
                 case ATState.EndTest:

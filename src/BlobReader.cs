@@ -43,7 +43,7 @@ namespace VelveNix.BusinessLogic
 
         /// <summary>
         /// Reads the layout written by WriteStringWCharsWithLen: a 16-bit length, then a field of
-        /// count UTF-16 units.
+        /// count UTF-16 units, of which the first length units are returned.
         /// </summary>
         public string ReadStringWCharsWithLen(int count)
         {
@@ -51,7 +51,7 @@ namespace VelveNix.BusinessLogic
             {
                 UInt16 strLen = ReadUInt16();
                 byte[] bs = ReadBytes(count * 2);
-                return (new System.Text.UnicodeEncoding()).GetString(bs);
+                return (new System.Text.UnicodeEncoding()).GetString(bs, 0, Math.Min(strLen * 2, bs.Length));
             }
             catch (Exception ex)
             {

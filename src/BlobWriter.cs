@@ -14,14 +14,14 @@ namespace VelveNix.BusinessLogic
         }
 
         /// <summary>
-        /// Pads with zero bytes up to count. Example: "Hi" with count 5 writes 'H', 'i', 0, 0, 0.
-        /// Characters outside ASCII are written as '?'.
+        /// Pads with zero bytes up to count, and cuts a longer string to count bytes. Example: "Hi"
+        /// with count 5 writes 'H', 'i', 0, 0, 0. Characters outside ASCII are written as '?'.
         /// </summary>
         public void WriteStringBytes(string s, int count)
         {
 
             byte[] bs = (new System.Text.ASCIIEncoding()).GetBytes(s);
-            Write(bs);
+            Write(bs, 0, Math.Min(bs.Length, count));
             for (int i = s.Length; i < count; i++)
             {
                 Write((byte)0);
@@ -29,15 +29,15 @@ namespace VelveNix.BusinessLogic
         }
 
         /// <summary>
-        /// Pads with 2-byte zeros up to count units; "Hi" with count 4 writes 8 bytes. Errors are
-        /// logged and rethrown.
+        /// Pads with 2-byte zeros up to count units, and cuts a longer string to count units; "Hi"
+        /// with count 4 writes 8 bytes. Errors are logged and rethrown.
         /// </summary>
         public void WriteStringWChars(string s, int count)
         {
             try
             {
                 byte[] bs = (new System.Text.UnicodeEncoding()).GetBytes(s);
-                Write(bs);
+                Write(bs, 0, Math.Min(bs.Length, count * 2));
                 for (int i = s.Length; i < count; i++)
                 {
                     Write((UInt16)0);
@@ -51,14 +51,14 @@ namespace VelveNix.BusinessLogic
         }
 
         /// <summary>
-        /// The prefix holds the real string length, while the field after it is still count units
-        /// long.
+        /// The prefix holds the string length written, at most count, while the field after it is
+        /// still count units long.
         /// </summary>
         public void WriteStringWCharsWithLen(string s, int count)
         {
             try
             {
-                UInt16 strLen = (UInt16)s.Length;
+                UInt16 strLen = (UInt16)Math.Min(s.Length, count);
                 Write(strLen);
                 WriteStringWChars(s, count);
             }

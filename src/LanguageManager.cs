@@ -34,7 +34,7 @@ namespace VelveNix.BusinessLogic
 
         public void GetSubs()
         {
-            Delegate[] dels = refreshRequest.GetInvocationList();
+            Delegate[] dels = refreshRequest?.GetInvocationList() ?? new Delegate[0];
             Console.WriteLine("Language refresh lengh: " + dels.Length);
             foreach (Delegate del in dels)
             {
@@ -240,7 +240,7 @@ namespace VelveNix.BusinessLogic
         public string[] LoadLanguage(string languageFile)
         {
             // Ids must lie in the range 0 to 9999. A larger id throws, and the method then returns
-            // null for the whole file.
+            // the table empty for the whole file, so GetItem falls back to English.
             string[] returnList = new string[10000];
             try
             {
@@ -259,7 +259,7 @@ namespace VelveNix.BusinessLogic
                     XElement root = xmlDoc.Root;
 
                     // ToDictionary throws on a duplicate id or an id attribute that is missing,
-                    // and the whole load then returns null.
+                    // and the whole load then returns the empty table.
                     var keyValuePairs = root.Elements("li")
                                             .ToDictionary(x => (int)x.Attribute("id"), x => x.Value);
 
@@ -276,7 +276,7 @@ namespace VelveNix.BusinessLogic
             {
                 Console.WriteLine("Fejl: " + e.Message);
                 Console.WriteLine("Stak spor: " + e.StackTrace);
-                return null;
+                return new string[10000];
             }
         }
         public Dictionary<string, string> FriendlyNames

@@ -70,18 +70,22 @@ namespace VelveNix.BusinessLogic
         /// <summary>
         /// Unlike GetAutoTestSetting, errors here propagate to the awaiting caller.
         /// </summary>
-        public Task<Customer?> GetCustomer(string serialNumber)
+        public async Task<Customer?> GetCustomer(string serialNumber)
         {
-            HttpClient client = new HttpClient();
-            // The serial number is appended without URL escaping, so it must contain only URL-safe
-            // characters.
-            return client.GetFromJsonAsync<Customer>(ApiBaseAddress + "customer/serialnumber/" + serialNumber);
+            using (HttpClient client = new HttpClient())
+            {
+                // The serial number is appended without URL escaping, so it must contain only
+                // URL-safe characters.
+                return await client.GetFromJsonAsync<Customer>(ApiBaseAddress + "customer/serialnumber/" + serialNumber);
+            }
         }
 
-        public Task<Device?> GetDevice(string serialNumber)
+        public async Task<Device?> GetDevice(string serialNumber)
         {
-            HttpClient client = new HttpClient();
-            return client.GetFromJsonAsync<Device>(ApiBaseAddress + "device/serialnumber/" + serialNumber);
+            using (HttpClient client = new HttpClient())
+            {
+                return await client.GetFromJsonAsync<Device>(ApiBaseAddress + "device/serialnumber/" + serialNumber);
+            }
         }
     }
 }

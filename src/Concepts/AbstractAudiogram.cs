@@ -42,12 +42,12 @@ namespace VelveNix.BusinessLogic.Concepts
         {
             // A valid index overwrites an existing point. Any other index, including a negative
             // one, appends to the end instead, so the point may not land at the position the
-            // caller asked for.
+            // caller asked for. A full curve drops it, as AddAudioPoint does.
             if (index < _curve.Count & index >= 0)
             {
                 _curve[index] = ap;
             }
-            else
+            else if (_curve.Count < _curve.Capacity)
             {
                 _curve.Add(ap);
             }
@@ -146,8 +146,7 @@ namespace VelveNix.BusinessLogic.Concepts
             _measCond.LenTransDescr = br.ReadInt16();
             // The transducer description is a fixed field of 16 wide characters; trailing NULs are
             // trimmed here so the "#1_"/"#2_" prefix test below and the later XML export see only
-            // the text. The other three description fields below are not trimmed and keep their
-            // padding.
+            // the text. The other three description fields below are trimmed the same way.
             _measCond.TransDescr = br.ReadStringWChars(16).Trim('\0');
             //Toplevelfall für Delta in MVA referenziert. Nach zusätzlichen Information wird tief gesucht und dann auf den endtypen gemappt
             //Präfix wird dann überschrieben. Aber ohne Präfix 
@@ -168,11 +167,11 @@ namespace VelveNix.BusinessLogic.Concepts
                 _measCond.TransDescr = _measCond.TransDescr.Remove(0, 3);    //Remove #1_ or #2_
             }
             _measCond.LenHIDescr = br.ReadInt16();
-            _measCond.HIDescr = br.ReadStringWChars(16);
+            _measCond.HIDescr = br.ReadStringWChars(16).Trim('\0');
             _measCond.LenAUXParmDescr = br.ReadInt16();
-            _measCond.AUXParmDescr = br.ReadStringWChars(16);
+            _measCond.AUXParmDescr = br.ReadStringWChars(16).Trim('\0');
             _measCond.LenWordListName = br.ReadInt16();
-            _measCond.WordListName = br.ReadStringWChars(16);
+            _measCond.WordListName = br.ReadStringWChars(16).Trim('\0');
         }
 
         /// <summary>

@@ -1070,8 +1070,8 @@ namespace VelveNix.BusinessLogic.Concepts
             for (int i = 0; i < audiogramArray.Length; i++)
             {
                 // A slot is reused when it is null, not yet initialized, or already bound to this
-                // output without data; the first such slot wins.
-                if (audiogramArray[i] == null || !audiogramArray[i].IsInitialized || (audiogramArray[i].MeasCond.SignalOutput1 == signalOutput && !audiogramArray[i].HasData))
+                // output and curve type without data; the first such slot wins.
+                if (audiogramArray[i] == null || !audiogramArray[i].IsInitialized || (audiogramArray[i].MeasCond.SignalOutput1 == signalOutput && audiogramArray[i].MeasCond.CurveType == curveType && !audiogramArray[i].HasData))
                 {
                     index = i;
                     // A null slot reaches this line and throws; slots are created up front in
@@ -1638,6 +1638,7 @@ namespace VelveNix.BusinessLogic.Concepts
                 }
             }          
             if (HasSpeechData()) { return true; }          
+            if (HasDualSpeechData()) { return true; }
             if (HasQuickSINData()) { return true; }                   
             if (HasSisiTest) { return true; }
             if (HasWeberData()) { return true; }
@@ -1736,7 +1737,8 @@ namespace VelveNix.BusinessLogic.Concepts
                 switch (el.Name)
                 {
                     case "AudiometerMakeModel":
-                        InstrumentType = el.InnerText;
+                        // The brand that the export puts in front is taken off again.
+                        InstrumentType = el.InnerText.StartsWith(SetupManager.GetInstance.BrandString + " ") ? el.InnerText.Substring(SetupManager.GetInstance.BrandString.Length + 1) : el.InnerText;
                         continue;
 
                     case "AudiometerSerialNumber":
@@ -2320,6 +2322,7 @@ namespace VelveNix.BusinessLogic.Concepts
             catch (Exception ex)
             {
                 Trace.WriteLine(ex);
+                throw;
             }
         }
 
@@ -2583,7 +2586,11 @@ namespace VelveNix.BusinessLogic.Concepts
                         //Tone Measurement Notes
                         br.ReadBytes(404); // 25(LenDateAndTime) + 7 (LenTimeDifferential) + 5(LenDateAndTime and LenTimeDifferential) + 41(LenMakeModel) + 5(LenDateAndTime and LenTimeDifferential) + 25(LenSerialNo) + 41(LenTestMethod) + 41(LenTestReliability) = 202 * 2 = 404
 
-                        br.ReadBytes(8); // 2b(bool) = 8
+                        // Tone average values, four shorts = 8
+                        _toneAvgCalcValues.LeftEar1 = br.ReadInt16();
+                        _toneAvgCalcValues.LeftEar2 = br.ReadInt16();
+                        _toneAvgCalcValues.RightEar1 = br.ReadInt16();
+                        _toneAvgCalcValues.RightEar2 = br.ReadInt16();
                     }
                 }
 
@@ -2646,10 +2653,10 @@ namespace VelveNix.BusinessLogic.Concepts
                            // The id itself is not used to look up material; the channel count
                            // comes from the SpeechMaterial already on the audiogram.
                            saArray[i].SpeechMaterialChannels = saArray[i].SpeechMaterial.Channels;                   
-                           // Each matching slot overwrites both flags, so after the loop they
-                           // reflect only the last slot with a non-zero id.
-                           HasSpeechDataProp = saArray[i].SpeechMaterialChannels == 1 && saArray[i].HasData;                           
-                           HasDualSpeechDataProp = saArray[i].SpeechMaterialChannels == 2 && saArray[i].HasData;
+                           // A matching slot can only set the flags, so a later slot does not
+                           // clear what an earlier one found.
+                           HasSpeechDataProp |= saArray[i].SpeechMaterialChannels == 1 && saArray[i].HasData;                           
+                           HasDualSpeechDataProp |= saArray[i].SpeechMaterialChannels == 2 && saArray[i].HasData;
                     }
                     voiceSelStart += 2;
                 }

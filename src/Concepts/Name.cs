@@ -58,12 +58,12 @@ namespace VelveNix.BusinessLogic.Concepts
 
         #region Overrides
         /// <summary>
-        /// Title is left out of the output. A null middle name makes Trim throw, while a blank one
-        /// is skipped and gives "First Last".
+        /// Title is left out of the output. A null or blank middle name is skipped and gives
+        /// "First Last".
         /// </summary>
         public override string ToString()
         {
-            if (_middlename.Trim() != "")
+            if (!string.IsNullOrWhiteSpace(_middlename))
                 return string.Format("{0} {1} {2}", _firstname, _middlename, _lastname);
             return string.Format("{0} {1}", _firstname, _lastname);
         }

@@ -272,9 +272,8 @@ namespace VelveNix.BusinessLogic.Concepts
         public override void ParseAudioPointCurve(BlobReader br)
         {
             AudioPoint ap = null;
-            // Each ABLB record is four shorts: Freq1, Intensity1, Freq2 and Intensity2. The parse
-            // does not read the status short that EncodeAudioPointCurve writes as a fifth value,
-            // so the read and write record sizes differ.
+            // Each ABLB record is five shorts: Freq1, Intensity1, Freq2, Intensity2 and the
+            // status, as EncodeAudioPointCurve writes them.
             for (int i = 0; i < Curve.Capacity; i++)
             {
                 ap = new AudioPoint(this);
@@ -282,6 +281,7 @@ namespace VelveNix.BusinessLogic.Concepts
                 ap.Intensity1 = br.ReadInt16();
                 ap.Freq2 = br.ReadInt16();
                 ap.Intensity2 = br.ReadInt16();
+                ap.Status = (AudioPointStatus)br.ReadInt16();
 
                 if (ap.Intensity2 != NOAH_UNDEF_INT)
                     ap.MaskingEnabled = true;

@@ -105,6 +105,41 @@ public class AudioSessionTests
         PureToneAudiogram aided = session.CreatePureToneAudiogram(SignalOutput.AirConductorLeft, CurveType.HL_Aided);
         Assert.Equal(HiCondition.Aided1, aided.MeasCond.Condition1);
         Assert.All(aided.Curve, p => Assert.True(p.Aided));
+
+        // The empty current left audiogram keeps its slot when another curve type is created.
+        PureToneAudiogram protection = session.CreatePureToneAudiogram(SignalOutput.AirConductorLeft, CurveType.User1);
+        Assert.NotSame(session.CurrentAudiogram[0], protection);
+        Assert.NotSame(session.CurrentAudiogram[0], aided);
+        Assert.Same(session.CurrentAudiogram[0], session.GetPureToneAudiogram(SignalOutput.AirConductorLeft, CurveType.HL_UnAided));
+    }
+
+    [Fact]
+    public void TwoChannelSpeechAloneCountsAsSessionData()
+    {
+        AudioSession session = new AudioSession();
+        Assert.False(session.HasData());
+
+        SpeechAudiogram speech = session.CreateSpeechAudiogram(SignalOutput.AirConductorLeft, CurveType.WR1_UnAided, 2);
+        speech.AddAudioPoint(SpeechPoint(speech, 40, 60));
+
+        Assert.True(session.HasData());
+    }
+
+    [Fact]
+    public void AnABLBCurveSurvivesItsEncodeAndParse()
+    {
+        ABLBAudiogram ablb = new ABLBAudiogram(3);
+        ablb.Curve.Add(new AudioPoint(ablb) { Freq1 = 1000, Intensity1 = 400, Freq2 = 2000, Intensity2 = 450, Status = AudioPointStatus.Heard });
+        ablb.Curve.Add(new AudioPoint(ablb) { Freq1 = 500, Intensity1 = 300, Freq2 = 4000, Intensity2 = 550, Status = AudioPointStatus.NoResponse });
+        MemoryStream stream = new MemoryStream();
+        ablb.EncodeAudioPointCurve(new BlobWriter(stream));
+
+        stream.Position = 0;
+        ABLBAudiogram back = new ABLBAudiogram(3);
+        back.ParseAudioPointCurve(new BlobReader(stream));
+
+        Assert.Equal(new[] { (1000, 400, 2000, 450, AudioPointStatus.Heard), (500, 300, 4000, 550, AudioPointStatus.NoResponse) },
+            back.Curve.Select(p => ((int)p.Freq1, (int)p.Intensity1, (int)p.Freq2, (int)p.Intensity2, p.Status)));
     }
 
     [Fact]

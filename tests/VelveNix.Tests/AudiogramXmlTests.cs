@@ -73,6 +73,28 @@ public class AudiogramXmlTests
     }
 
     [Fact]
+    public void DescriptionsReadFromTheBlobAreExportedWithoutTheirPadding()
+    {
+        AudioSession session = new AudioSession();
+        PureToneAudiogram tone = session.CurrentAudiogram[0];
+        tone.Curve[4].SetdBLevel = 30;
+        tone.Curve[4].Status = AudioPointStatus.Heard;
+        tone.MeasCond.HIDescr = "HI-1";
+        tone.MeasCond.AUXParmDescr = "Aux";
+        tone.MeasCond.WordListName = "List 2";
+        session.EncodeData();
+        AudioSession read = new AudioSession { Data = session.Data };
+        Assert.True(read.ParseData(false));
+
+        XmlElement element = Export(read.CurrentAudiogram[0], "ToneThresholdAudiogram", "TonePoint");
+
+        Assert.Equal("HI-1", element.GetElementsByTagName("HearingInstrumentDescription")[0].InnerText);
+        Assert.Equal("Aux", element.GetElementsByTagName("AuxiliaryParameterDescription")[0].InnerText);
+        Assert.Equal("List 2", element.GetElementsByTagName("WordListName")[0].InnerText);
+        _doc.Save(TextWriter.Null);
+    }
+
+    [Fact]
     public void AnUnknownEnumNameFailsTheParseAndAnEmptyAudiogramWritesNothing()
     {
         PureToneAudiogram empty = new PureToneAudiogram(24, "empty");
@@ -104,7 +126,7 @@ public class AudiogramXmlTests
         back.ParseMeasurementNotesFromXML(_action.FirstChild);
 
         Assert.Equal("ToneNotes", _action.FirstChild.Name);
-        Assert.Equal(SetupManager.GetInstance.BrandString + " AT64", back.InstrumentType);
+        Assert.Equal("AT64", back.InstrumentType);
         Assert.Equal("VX-1001", back.InstrumentSerialNumber);
         Assert.Equal("2026-03-02", back.InstrumentCalibrationDate);
         Assert.Equal("Automatic", back.TestMethod);

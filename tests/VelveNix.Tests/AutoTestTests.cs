@@ -135,6 +135,24 @@ public class AutoTestTests
     }
 
     [Fact]
+    public void APointThatEndsWithNoResponseLeavesNoStoredAnswersForTheNextPoint()
+    {
+        int[] left = new int[11];
+        Host host = new Host(2, 3, left, null);
+        Array.Clear(host.Test.Settings.AirFrequencyEnabled);
+        host.Test.Settings.AirFrequencyEnabled[4] = true;   // left 1000 Hz twice, then right
+        EventHandler tone = host.Test.SetInterupterOn;
+        // The first point's first tone (20 dB) is heard, its next 13 (10 to 70 dB) are not; from
+        // then on the threshold is 15 dB.
+        host.Test.SetInterupterOn = (o, e) => { left[4] = host.Tones == 0 ? 20 : host.Tones < 14 ? 1000 : 15; tone(o, e); };
+
+        host.Run();
+
+        Assert.Equal(15, Point(0, 4).dBLevel);
+        Assert.Equal(AudioPointStatus.Heard, Point(0, 4).Status);
+    }
+
+    [Fact]
     public void TheTestTableHoldsTheFirstEarBeforeTheSecondWith1000HzTwicePerEar()
     {
         AutoTestClass test = new AutoTestClass();

@@ -224,7 +224,7 @@ public class DeviceTests : IDisposable
         c8.S1_BoneTransducerSN.Value = "B71-0907";
         c8.Execute_WriteString();
         c8.S3_LastCalibrationDate = new DateTime(2026, 3, 2, 10, 30, 0);
-        c8.S3_LastCalibrationOperator = "J. Hansen";
+        c8.S3_LastCalibrationOperator = "Johanne Kirstine Hansen-B";   // the full 25 characters
         c8.S3_CalWarningMM = 12;
         c8.Execute_Write_S3();
 
@@ -235,16 +235,48 @@ public class DeviceTests : IDisposable
         c8.StringID.Value = 1;
         c8.Execute_ReadStrings();
         await Sync();
+        Assert.Equal("TDH39-4411", c8.Text.Value);
         c8.StringID.Value = 3;
         c8.Execute_ReadStrings();
         await Sync();
 
-        Assert.Equal("TDH39-4411", c8.S1_LeftTransducerSN.Value.TrimEnd('\0'));
-        Assert.Equal("TDH39-4412", c8.S1_RightTransducerSN.Value.TrimEnd('\0'));
-        Assert.Equal("B71-0907", c8.S1_BoneTransducerSN.Value.TrimEnd('\0'));
+        Assert.Equal("TDH39-4411", c8.S1_LeftTransducerSN.Value);
+        Assert.Equal("TDH39-4412", c8.S1_RightTransducerSN.Value);
+        Assert.Equal("B71-0907", c8.S1_BoneTransducerSN.Value);
         Assert.Equal(new DateTime(2026, 3, 2, 10, 30, 0), c8.S3_LastCalibrationDate);
-        Assert.Equal("J. Hansen", c8.S3_LastCalibrationOperator.TrimEnd('\0'));
+        Assert.Equal("Johanne Kirstine Hansen-B", c8.S3_LastCalibrationOperator);
         Assert.Equal(12, c8.S3_CalWarningMM);
+    }
+
+    [Fact]
+    public async Task AG200C4ReplyReachesC4()
+    {
+        AT64_protocol_class.G200_class.C4_class c4 = _at64.G200.C4;
+        c4.Echo.Value = true;
+        c4.Execute();
+        await Sync();
+
+        Assert.False(c4.Echo.Value);
+    }
+
+    [Fact]
+    public void LevelAndFrequencyStepsAndTheLevelIndexKeepToTheirTables()
+    {
+        AT64_protocol_class.Attenuator_class att = new AT64_protocol_class.Attenuator_class();
+        att.dB = 40;
+        Assert.Equal(10, att.Index);
+        att.Index++;
+        Assert.Equal(45, att.dB);
+        att.Index = 26;
+        att.StepDown();
+        Assert.Equal(115, att.dB);
+        att.StepDown();
+        Assert.Equal(110, att.dB);
+
+        AT64_protocol_class.Frequency_class freq = new AT64_protocol_class.Frequency_class();
+        freq.Hz = 226;
+        freq.StepDown();
+        Assert.Equal(125, freq.Hz);
     }
 
     [Fact]

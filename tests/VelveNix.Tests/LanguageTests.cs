@@ -66,6 +66,9 @@ public class LanguageTests
             Assert.Equal("Err:42:Name", written[42]);
             Assert.Equal("Alder", written[38]);
             Assert.Equal(3, written.Count);
+
+            _languages.SetLanguageFile = "Missing.xml";   // no such embedded file
+            Assert.Equal("Err:42:Name", _languages.GetItem(42));
         }
         finally
         {
@@ -86,6 +89,7 @@ public class LanguageTests
             Assert.Equal("ID: P-7  -  Navn: Karen Blixen - Alder: 30", Patient.GetFormattedPatientNameStringForFormTitle(patient));
             Assert.Equal("Navn: Karen Blixen - Alder: 30", Patient.GetFormatted_SAFE_PatientNameStringForFormTitle(patient));
             Assert.Equal("", Patient.GetFormattedPatientNameStringForFormTitle(null));
+            Assert.Equal("Karen Blixen", new Name("Dr", "Karen", null, "Blixen").ToString());
         }
         finally
         {

@@ -39,10 +39,12 @@ public class RecordTests
         writer.WriteStringBytes("Hi", 5);
         writer.WriteStringWChars("Hi", 4);
         writer.WriteStringWCharsWithLen("abc", 5);
+        writer.WriteStringWCharsWithLen("abcdefg", 5);
+        writer.Write((short)7);
         writer.Flush();
 
         byte[] bytes = stream.ToArray();
-        Assert.Equal(5 + 8 + 2 + 10, bytes.Length);
+        Assert.Equal(5 + 8 + 2 * (2 + 10) + 2, bytes.Length);
         Assert.Equal(new byte[] { (byte)'H', (byte)'i', 0, 0, 0 }, bytes[..5]);
         Assert.Equal(3, BitConverter.ToUInt16(bytes, 13));
 
@@ -50,6 +52,8 @@ public class RecordTests
         BlobReader reader = new BlobReader(stream);
         Assert.Equal("Hi", reader.ReadStringBytes(5));
         Assert.Equal("Hi\0\0", reader.ReadStringWChars(4));
-        Assert.Equal("abc\0\0", reader.ReadStringWCharsWithLen(5));
+        Assert.Equal("abc", reader.ReadStringWCharsWithLen(5));
+        Assert.Equal("abcde", reader.ReadStringWCharsWithLen(5));
+        Assert.Equal(7, reader.ReadInt16());
     }
 }

@@ -426,12 +426,13 @@ namespace VelveNix.AT64_Components
             {
                 // Stepping goes only through indexes 0-10 (125 Hz to 8 kHz), but it moves by index
                 // number, not by pitch. From 226 Hz (index 19) or 678 Hz (index 20) StepUp does
-                // nothing, and StepDown jumps to 18 kHz or 226 Hz.
+                // nothing; StepDown goes from 226 Hz to 125 Hz and from 678 Hz to 226 Hz.
                 if (Index < 10) { Index++; }
             }
             public void StepDown()
             {
-                if (Index > 0) { Index--; }
+                if (Index == 19) { Index = 0; }
+                else if (Index > 0) { Index--; }
             }
 
             public string Friendly_string_Khz
@@ -495,10 +496,9 @@ namespace VelveNix.AT64_Components
             {
                 get
                 {
-                    // Index is the level minus 10, which does not match the setter's table (index
-                    // 0 = -10 dB, so index = (dB+10)/5). For example, at 40 dB the getter returns
-                    // 30 and the setter takes 10. Values outside 0-26 are ignored by the setter.
-                    return dB - 10;
+                    // Index 0 is -10 dB and each index is 5 dB more, as in the setter's table. For
+                    // example, 40 dB is index 10. Values outside 0-26 are ignored by the setter.
+                    return (dB + 10) / 5;
                 }
                 set
                 {
@@ -547,7 +547,7 @@ namespace VelveNix.AT64_Components
             }
             public void StepDown()
             {
-                if (dB > -10 && dB <= 110)
+                if (dB > -10 && dB <= 120)
                 {
                     dB -= (short)AttStepSize;
                 }
@@ -1308,7 +1308,7 @@ namespace VelveNix.AT64_Components
                     obj = _obj;
                     StringID = new Byte_class();
                     Text = new String_class();
-                    S3_LastCalibrationDate = new DateTime();
+                    S3_LastCalibrationDate = new DateTime(2000, 1, 1);
                     S3_LastCalibrationOperator = "";
                     S3_CalWarningMM = 0x00;
 
@@ -1327,20 +1327,20 @@ namespace VelveNix.AT64_Components
                 {
                     Echo.Value = RecivedBitInByte(B[2], 1);
 
-                    // String ID 3 has its own layout: date at bytes 5-10, operator name at 11-34,
+                    // String ID 3 has its own layout: date at bytes 5-10, operator name at 11-35,
                     // calibration warning at 36. Every other ID is taken as plain text.
                     if (B[4] == 0x03)
                     {
                         S3_LastCalibrationDate = GetDateTimeFromBytes(B[5], B[6], B[7], B[8], B[9], B[10]);
                         char[] ASCII_serial = new char[25]; int ASIndex = 0;
-                        // The loop copies 24 bytes (11-34) into a 25-char array, so the operator
-                        // string always ends with a NUL and keeps any padding NULs.
-                        for (int i = 11; i < 35; i++)
+                        // The loop copies the 25 bytes (11-35) that Execute_Write_S3 writes; the
+                        // name ends at the first NUL.
+                        for (int i = 11; i < 36; i++)
                         {
                             ASCII_serial[ASIndex] = (char)B[i];
                             ASIndex++;
                         }
-                        S3_LastCalibrationOperator = new string(ASCII_serial);
+                        S3_LastCalibrationOperator = new string(ASCII_serial).Split('\0')[0];
                         S3_CalWarningMM = B[36];
 
                     }
@@ -1376,9 +1376,8 @@ namespace VelveNix.AT64_Components
                             }
                         }
 
-                        // The header bytes (0xC8 in byte 0) are not NUL, so the first NUL is at
-                        // byte 2 at the latest. Text keeps only that short prefix.
-                        Text.Value = tmpString.Substring(0, tmpString.IndexOf('\0'));
+                        // Text is the string content from byte 5 on, up to its first NUL.
+                        Text.Value = tmpString.Substring(5).Split('\0')[0];
                         if (OnStringReady != null)
                         {
                             OnStringReady(this, EventArgs.Empty);
@@ -1387,7 +1386,8 @@ namespace VelveNix.AT64_Components
                 }
                 private string GetMyDynaString(string Source, int StartIndex, int Lenght)
                 {
-                    string res = Source.Substring(StartIndex, Lenght);
+                    // A field ends at its first NUL, as the operator name does.
+                    string res = Source.Substring(StartIndex, Lenght).Split('\0')[0];
 
                     return res;
                 }
@@ -1417,7 +1417,7 @@ namespace VelveNix.AT64_Components
                     DateTimeToBytes(S3_LastCalibrationDate, out B[5], out B[6], out B[7], out B[8], out B[9], out B[10]);
                     char[] ASCII_serial = S3_LastCalibrationOperator.ToCharArray();
                     int index = 11;
-                    // Writes 25 operator bytes (11-35), one more than ReceiveData reads back.
+                    // Writes 25 operator bytes (11-35), as ReceiveData reads them back.
                     // Names longer than 25 characters are cut off, and shorter ones are padded
                     // with NULs.
                     for (int i = 0; i < 25; i++)
@@ -1715,6 +1715,7 @@ namespace VelveNix.AT64_Components
                     if (B[1] == 0x01) { G200.C1.ReceiveData(B); }
                     if (B[1] == 0x02) { G200.C2.ReceiveData(B); }
                     if (B[1] == 0x03) { G200.C3.ReceiveData(B); }
+                    if (B[1] == 0x04) { G200.C4.ReceiveData(B); }
                     if (B[1] == 0x08) { G200.C8.ReceiveData(B); }
                     if (B[1] == 0x09) { G200.C9.ReceiveData(B); }
                     if (B[1] == 0x0A) { G200.C10.ReceiveData(B); }

@@ -107,7 +107,7 @@ namespace VelveNix.UsbServices
         public event EventHandler UsbDisconnectedEvent;
         public void GetSubsForDisconnect()
         {
-            Delegate[] d = UsbDisconnectedEvent.GetInvocationList();
+            Delegate[] d = UsbDisconnectedEvent?.GetInvocationList() ?? new Delegate[0];
             Console.WriteLine("USB Disconnected lengh: " + d.Length);
             foreach (Delegate i in d)
                 Console.WriteLine(i.Method.Name);
@@ -116,7 +116,7 @@ namespace VelveNix.UsbServices
         public event EventHandler DeviceConnectedAndReadyToUse;
         public void GetSubsForDeviceConnectedAndReady()
         {
-            Delegate[] d = DeviceConnectedAndReadyToUse.GetInvocationList();
+            Delegate[] d = DeviceConnectedAndReadyToUse?.GetInvocationList() ?? new Delegate[0];
             Console.WriteLine("USB Connected and ready lengh: " + d.Length);
             foreach (Delegate i in d)
                 Console.WriteLine(i.Method.Name);
@@ -124,7 +124,7 @@ namespace VelveNix.UsbServices
         public event EventHandler<DataReceivedEventArgs> UsbDataReceivedEvent;
         public void GetSubsForUsbDataReceivedEventy()
         {
-            Delegate[] d = UsbDataReceivedEvent.GetInvocationList();
+            Delegate[] d = UsbDataReceivedEvent?.GetInvocationList() ?? new Delegate[0];
             Console.WriteLine("USB Recieved lengh: " + d.Length);
             foreach (Delegate i in d)
                 Console.WriteLine(i.Method.Name);
@@ -142,9 +142,9 @@ namespace VelveNix.UsbServices
 
         public delegate Task HandleSendCommand(byte[] command);
 
-        public void SendData(byte[] command)
+        public Task SendData(byte[] command)
         {
-            OnUsbSendCommand.Invoke(command);
+            return OnUsbSendCommand.Invoke(command);
         }
 
         public delegate Task HandleWebConenct();
@@ -222,6 +222,13 @@ namespace VelveNix.UsbServices
             // already happened.
             SessionManager.GetInstance.DisposeAtDisconnect();
             connectionColor = "red";
+            // A handshake cut off by the unplug leaves its pending step handler subscribed; the
+            // next connect starts again at state 1.
+            AT64_D1.G0.C0.Echo.OnValOff -= ReturnState_ReadDeviceId;
+            AT64_D1.G200.C0.DeviceID.OnChanged -= ReturnState_SetDeviceId;
+            AT64_D1.G200.C8.Echo.OnValOff -= ReturnState_ReadStrings;
+            AT64_D1.G200.C1.Echo.OnValOff -= ReturnState_SetConnectionStatys;
+            AT64_D1.G200.C10.Echo.OnValOff -= ReturnState_GetPartNumber;
             if (UsbDisconnectedEvent != null)
             {
                 UsbDisconnectedEvent(this, EventArgs.Empty);
@@ -246,7 +253,8 @@ namespace VelveNix.UsbServices
             // case-sensitive, and an unset platform is null.
             if (CurrentPlatform == "Web")
             {
-                await OnWebConnect?.Invoke();
+                if (OnWebConnect != null)
+                    await OnWebConnect.Invoke();
             }
             ;
         }
