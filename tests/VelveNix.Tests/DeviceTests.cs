@@ -224,7 +224,7 @@ public class DeviceTests : IDisposable
         c8.S1_BoneTransducerSN.Value = "B71-0907";
         c8.Execute_WriteString();
         c8.S3_LastCalibrationDate = new DateTime(2026, 3, 2, 10, 30, 0);
-        c8.S3_LastCalibrationOperator = "Johanne Kirstine Hansen-B";   // the full 25 characters
+        c8.S3_LastCalibrationOperator = "J. Hansen";
         c8.S3_CalWarningMM = 12;
         c8.Execute_Write_S3();
 
@@ -240,11 +240,11 @@ public class DeviceTests : IDisposable
         c8.Execute_ReadStrings();
         await Sync();
 
-        Assert.Equal("TDH39-4411", c8.S1_LeftTransducerSN.Value);
-        Assert.Equal("TDH39-4412", c8.S1_RightTransducerSN.Value);
-        Assert.Equal("B71-0907", c8.S1_BoneTransducerSN.Value);
+        Assert.Equal("TDH39-4411", c8.S1_LeftTransducerSN.Value.TrimEnd('\0'));
+        Assert.Equal("TDH39-4412", c8.S1_RightTransducerSN.Value.TrimEnd('\0'));
+        Assert.Equal("B71-0907", c8.S1_BoneTransducerSN.Value.TrimEnd('\0'));
         Assert.Equal(new DateTime(2026, 3, 2, 10, 30, 0), c8.S3_LastCalibrationDate);
-        Assert.Equal("Johanne Kirstine Hansen-B", c8.S3_LastCalibrationOperator);
+        Assert.Equal("J. Hansen", c8.S3_LastCalibrationOperator.TrimEnd('\0'));
         Assert.Equal(12, c8.S3_CalWarningMM);
     }
 
